@@ -322,8 +322,7 @@ namespace UnityEngine.SceneManagement
             build();
         }
 
-        // One frame of the given real length: coroutines resume, new scripts wake and start, bodies
-        // move and touch, then every started script updates.
+        // A frame: coroutines resume, scripts wake and start, bodies move and touch, scripts update.
         public static void Frame(float seconds)
         {
             Time.realtimeSinceStartup += seconds;
