@@ -51,6 +51,17 @@ public class GameTests
 
     static T Only<T>() where T : Object => Object.FindObjectsOfType<T>().Single();
 
+    // What the action writes on standard output.
+    static string Output(Action action)
+    {
+        var original = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        action();
+        Console.SetOut(original);
+        return output.ToString();
+    }
+
     [Fact]
     public void MenuButtonsShowPanelsLoadScenesAndQuit()
     {
@@ -65,14 +76,9 @@ public class GameTests
         var quits = 0;
         Action quit = () => quits++;
         Application.quitting += quit;
-        var original = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        Program.Click("uiManager.Exit");
-        Console.SetOut(original);
+        Assert.Contains("Has Quit", Output(() => Program.Click("uiManager.Exit")));
         Application.quitting -= quit;
         Assert.Equal(1, quits);
-        Assert.Contains("Has Quit", output.ToString());
         Program.Click("uiManager.Play");
         Assert.Equal("Main", Program.scene);
         Program.Click("uiManager.Home");
@@ -240,24 +246,22 @@ public class GameTests
     [Fact]
     public void FixedNameReaderSteersRightOnOneLeftOnTwoAndKeepsOnOther()
     {
-        using var glove = Glove("120", "sh", "-c", "echo ready; cat");
+        using var glove = Glove("1020", "sh", "-c", "echo ready; cat");
         glove.StandardOutput.ReadLine();
         Play("MoveCarCOM3");
         var body = CarScript.instance.GetComponent<Rigidbody>();
-        var seen = new List<Vector3>();
-        for (var frame = 0; frame < 300 && seen.Count < 5; frame++)
+        var seen = "";
+        for (var frame = 0; frame < 300 && seen.Length < 6; frame++)
         {
-            Program.Wait(1 / 60f, 20);
-            if (seen.Count > 0 || body.velocity.x != 0)
+            // The game prints the reading of each pair that it reads.
+            if (Output(() => Program.Wait(1 / 60f, 20)) != "" && (seen != "" || body.velocity.x != 0))
             {
-                seen.Add(body.velocity);
+                seen += body.velocity.x > 0 ? "R" : body.velocity.x < 0 ? "L" : "0";
             }
         }
         glove.StandardInput.Close();
         glove.WaitForExit();
-        // The first pair read may be any of the round.
-        var right = seen.IndexOf(Vector3.right * 3f);
-        Assert.Equal(new[] { Vector3.right * 3f, Vector3.left * 3f, Vector3.left * 3f }, seen.Skip(right).Take(3));
+        Assert.Contains(seen, "RRLLRRLLR");
     }
 
     [Fact]
