@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 public static class Program
 {
     public static string scene;
-    static readonly AudioMixer mixer = new AudioMixer("volume");
+    static readonly AudioMixer mixer = new AudioMixer();
 
     public static void Main(string[] args)
     {

@@ -144,6 +144,7 @@ public class CarScript : MonoBehaviour
 
     public void CloseSettings()
     {
+        SettingMenu.SetActive(false);
         inGameMenu.SetActive(true);
     }
 

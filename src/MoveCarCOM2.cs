@@ -23,6 +23,7 @@ public class MoveCarCOM2 : MonoBehaviour
         // Takes the second listed port, so at least two serial ports must exist, or this throws.
         sp = new SerialPort(ports[1], 9600, Parity.None, 8, StopBits.One);
         sp.Open();
+        sp.ReadTimeout = 1;
         // Sends "2" to the controller once after opening.
         sp.Write("2");
 

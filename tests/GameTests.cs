@@ -197,7 +197,7 @@ public class GameTests
         Assert.Equal((true, false), (car.SettingMenu.activeSelf, car.inGameMenu.activeSelf));
         Program.Click("CarScript.CloseSettings");
         Program.Click("CarScript.ConfirmQuit");
-        Assert.Equal((true, true), (car.inGameMenu.activeSelf, car.inConfirmQuit.activeSelf));
+        Assert.Equal((true, true, false), (car.inGameMenu.activeSelf, car.inConfirmQuit.activeSelf, car.SettingMenu.activeSelf));
         Program.Click("CarScript.Quit");
         Assert.Equal((true, false, false, false, 0f), (car.inGameResult.activeSelf, car.inConfirmQuit.activeSelf,
             car.inGameMenu.activeSelf, car.intimerandscore.activeSelf, Time.timeScale));
@@ -264,16 +264,17 @@ public class GameTests
         Assert.Contains(seen, "RRLLRRLLR");
     }
 
-    [Fact]
-    public void Com2ReaderOpensTheSecondListedPortGreetsTheGloveAndSteers()
+    // A silent glove must not hold up the frames.
+    [Theory, InlineData("2", "-3"), InlineData("", "0")]
+    public void Com2ReaderOpensTheSecondListedPortGreetsTheGloveAndSteers(string directions, string x)
     {
-        using var glove = Glove("2", "dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"));
+        using var glove = Glove(directions, "dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"));
         glove.StandardInput.Write("uiManager.Play\nCOMPORTS.HandleInputData 1\nCOMPORTS.PlayNow\nwait 2\n");
         glove.StandardInput.Close();
+        Assert.True(glove.WaitForExit(60000));
         var output = glove.StandardOutput.ReadToEnd().Split('\n');
-        glove.WaitForExit();
         Assert.Equal(new[] { "/dev/ttyUSB0", "/dev/ttyUSB1" }, output.Where(line => line.StartsWith("/dev/")).Order());
-        Assert.Contains("velocity (-3.00, 0.00, 0.00)", output.Last(line => line.StartsWith("[Main]")));
+        Assert.Contains($"velocity ({x}.00, 0.00, 0.00)", output.Last(line => line.StartsWith("[Main]")));
         Assert.Equal("glove got: 2", glove.StandardError.ReadToEnd().Trim());
     }
 }

@@ -284,22 +284,9 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> exposed;
+        readonly Dictionary<string, float> exposed = new Dictionary<string, float>();
 
-        public AudioMixer(params string[] parameters)
-        {
-            exposed = parameters.ToDictionary(name => name, name => 0f);
-        }
-
-        public bool SetFloat(string name, float value)
-        {
-            if (!exposed.ContainsKey(name))
-            {
-                return false;
-            }
-            exposed[name] = value;
-            return true;
-        }
+        public void SetFloat(string name, float value) => exposed[name] = value;
 
         public bool GetFloat(string name, out float value) => exposed.TryGetValue(name, out value);
     }
