@@ -103,13 +103,13 @@ public static class Program
         var car = new GameObject("Car");
         car.transform.position = new Vector3(0, -4, 0);
         car.AddComponent<Rigidbody>();
-        var play = car.AddComponent<CarScript>();
+        var carScript = car.AddComponent<CarScript>();
         car.AddComponent<MoveCarCOM2>().enabled = false;
         car.AddComponent<MoveCarCOM3>().enabled = reader == nameof(MoveCarCOM3);
         car.AddComponent<MoveCarCOMPORT>().enabled = reader == nameof(MoveCarCOMPORT);
         var audioMan = new GameObject("audioMan");
         audioMan.AddComponent<AudioSource>();
-        play.am = audioMan.AddComponent<AudioManager>();
+        carScript.am = audioMan.AddComponent<AudioManager>();
         var count = new GameObject("count");
         var delayStart = new GameObject("delayStart");
         delayStart.AddComponent<DelayedStart>().countDown = count;
@@ -120,16 +120,16 @@ public static class Program
         track.AddComponent<Renderer>();
         track.AddComponent<MoveTrack>().speed = 0.5f;
         var ports = new GameObject("COMPORTS").AddComponent<COMPORTS>();
-        (ports.Ports, ports.Car, play.Ports, ports.audioMan, ports.count, ports.delayStart, ports.carSpawn) =
+        (ports.Ports, ports.Car, carScript.Ports, ports.audioMan, ports.count, ports.delayStart, ports.carSpawn) =
             (car, car, car, audioMan, count, delayStart, carSpawn);
         foreach (var waiting in new[] { car, audioMan, count, delayStart, carSpawn })
         {
             waiting.SetActive(false);
         }
         Wire(ports, "Connected");
-        Wire(play, "intimerandscore", "inGameDestroyCar");
+        Wire(carScript, "intimerandscore", "inGameDestroyCar");
         var results = new GameObject("uiManager").AddComponent<uiManager>();
-        results.SettingMenu = play.SettingMenu;
+        results.SettingMenu = carScript.SettingMenu;
         results.carScripts = car;
         Wire(results);
     }
